@@ -123,6 +123,8 @@ namespace GoogleHelper
 		{
 			if (e.Cancelled)
 				CancelUpload(false);
+			else if (e.Error != null)
+				processException(e.Error);
 			else if (++m_nFileIndex < m_sFiles.Length)
 				uploadFile();
 			else

@@ -61,7 +61,8 @@ namespace edcPlugins
 			uploadProgress.percent = 0;
 			// The progress object names the file being uploaded so the service can match the
 			// cancellation to that upload.
-			m_GoogleDocsService.CancelAsync(uploadProgress);
+			if (m_GoogleDocsService != null)
+				m_GoogleDocsService.CancelAsync(uploadProgress);
 			base.CancelUpload(isWellFinished);
 		}
 

@@ -40,6 +40,7 @@ public class UploaderTests : snsGoogleUploader
 		Upload();
 		Assert.Equal("invalid_grant", m_error);
 		Assert.False(IsUploadAvailable());
+		CancelUpload(false);
 	}
 
 	[Fact]
